@@ -1,0 +1,46 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public class DebugSet : MonoBehaviour
+{
+  public InputField compLevel;
+  public InputField endlessLevel;
+  public InputField playerMoney;
+  public DebugSet()
+  {
+  }
+  /// <summary>
+  /// A field that is empty or not an integer leaves its value unchanged. The other fields still
+  /// apply, then the map scene reloads.
+  /// </summary>
+  public void SetDebugData()
+  {
+    int newValue1;
+    if (int.TryParse(this.compLevel.text, out newValue1))
+    {
+      Debug.Log((object) ("setting company stage to " + (object) newValue1));
+      Player.curPlayerInstance.SetCompanyStage(newValue1);
+    }
+    int newValue2;
+    if (int.TryParse(this.endlessLevel.text, out newValue2))
+      Player.curPlayerInstance.SetEndlessStage(newValue2);
+    int newValue3;
+    if (int.TryParse(this.playerMoney.text, out newValue3))
+      Player.curPlayerInstance.SetMoney(newValue3);
+    SceneManager.LoadScene("MapUpgradeTree");
+  }
+  public void ResetUpgrades()
+  {
+    Player.ResetPlayerProgress();
+    SceneManager.LoadScene("MapUpgradeTree");
+  }
+  private void OnEnable()
+  {
+    // Fields are refilled from current values each time the panel opens, so untouched fields are
+    // applied again unchanged.
+    this.compLevel.text = ((object) Player.curPlayerInstance.companyStage).ToString();
+    this.endlessLevel.text = ((object) Player.curPlayerInstance.endlessStage).ToString();
+    this.playerMoney.text = ((object) Player.curPlayerInstance.money).ToString();
+  }
+}

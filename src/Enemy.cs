@@ -94,9 +94,12 @@ public class Enemy : MonoBehaviour
     this.curLife = this.life;
     this.curAttackPower = this.attackPower;
     this.curAttackSpeed = this.attackRate;
+    this.freezeDamageMult = 1f;
     this.position = ((Component) this).transform.position;
     this.Walk(new Vector3(this.game.basePosition + (((Component) this).transform.position.x - this.attackPoint.position.x), ((Component) this).transform.position.y, ((Component) this).transform.position.z));
     this.animator.speed = 1f;
+    foreach (AudioSource audioSource in this.AudioSources)
+      audioSource.UnPause();
     this.animator.Play("Walk", 0, UnityEngine.Random.Range(0.0f, 1f));
   }
   private void OnDisable()
@@ -182,7 +185,7 @@ public class Enemy : MonoBehaviour
   }
   public void Hit2(float damage)
   {
-    // While frozen, damage is multiplied by freezeDamageMult; thawing resets it to 1.
+    // While frozen, damage is multiplied by freezeDamageMult; thawing or reuse resets it to 1.
     this.curLife -= damage * this.freezeDamageMult;
     if ((double) this.curLife <= 0.0)
       this.Die();

@@ -304,13 +304,15 @@ public class MainMenu : MonoBehaviour
 	void SetUpMap(){
 		if (player.endlessMode) {		//endless and others
 			map_Path.GetComponent<Renderer> ().sharedMaterial.SetFloat ("_CutOut", 1f);
-			// The loop starts at 1 and stops before the last two points. Index 0 and the final
-			// point are switched on separately below.
+			// The loop starts at 1 and stops before the last two points. Index 0, the last campaign
+			// point (kept in its own colour, as on the finished campaign map) and the final point are
+			// switched on separately below.
 			for (int i = 1; i < map_Points.Length - 2; i++) {
 				map_Points [i].SetActive (true);
 				map_Points [i].GetComponent<SpriteRenderer> ().color = new Color (1f, 1f, 1f, 0f);
 			}
 			map_Points [0].SetActive (true);
+			map_Points [map_Points.Length - 2].SetActive (true);
 			map_Points [map_Points.Length - 1].SetActive (true);
 		} else {		//campaign
 			foreach (GameObject o in map_Points) {

@@ -83,6 +83,17 @@ public class BattleTests
     Scenes.Run(0.6f);
     Assert.False(bug.gameObject.activeSelf);
     Assert.Equal(325, Game.Player.money);
+
+    // One shattered back into the pool comes out again with plain damage and its sound unpaused.
+    GameObject prefab = Bug(2).gameObject;
+    Enemy pooled = ObjectPool.InstantiateObjectInPool(prefab, Vector3.zero, Quaternion.identity).GetComponent<Enemy>();
+    pooled.GetComponent<AudioSource>().Play();
+    pooled.Freeze(10f, 2f, 0f);
+    Scenes.Run(0.1f);
+    Assert.Same(pooled.gameObject, ObjectPool.InstantiateObjectInPool(prefab, Vector3.zero, Quaternion.identity));
+    pooled.Hit(3f);
+    Assert.Equal(7f, pooled.curLife);
+    Assert.True(pooled.GetComponent<AudioSource>().isPlaying);
   }
 
   [Theory]

@@ -46,37 +46,34 @@ public class Enemy : MonoBehaviour
   private float pushSpeed = 0.05f;
   private float pushValue;
   private float pushValue2;
-  public Enemy()
-  {
-  }
   /// <summary>
   /// Life bar starts fully transparent and appears only after a hit.
   /// </summary>
   protected virtual void Awake()
   {
-    this.spriteRenderer = ((Component) this).GetComponentInChildren<SpriteRenderer>();
-    this.animator = ((Component) this).GetComponentInChildren<Animator>();
-    this.Colliders = ((Component) this).GetComponents<Collider>();
-    this.AudioSources = ((Component) this).GetComponents<AudioSource>();
+    this.spriteRenderer = this.GetComponentInChildren<SpriteRenderer>();
+    this.animator = this.GetComponentInChildren<Animator>();
+    this.Colliders = this.GetComponents<Collider>();
+    this.AudioSources = this.GetComponents<AudioSource>();
     this.lifeBarFrontPlane.color = this.lifeBar.color = this.lifeBarColor;
     this.curMoveSpeed = this.moveSpeed;
     this.curLife = this.life;
     this.curAttackPower = this.attackPower;
     this.curAttackSpeed = this.attackRate;
-    if ((UnityEngine.Object) this.explosionPositionT != (UnityEngine.Object) null)
-      this.explosionPosition = ((Component) this.explosionPositionT).transform.position;
+    if (this.explosionPositionT != null)
+      this.explosionPosition = this.explosionPositionT.transform.position;
     else
-      this.explosionPosition = ((Component) this).transform.position;
+      this.explosionPosition = this.transform.position;
     this.game = GameObject.Find("GameOnLevel").GetComponent<GameOnLevel>();
     // Moves the attack point so the enemy stops attackRange short of the screen position. For
     // example, ScreenPositions[3].x 10, basePosition 2, attackRange 3 shift it by 5, and the enemy
     // halts 5 units further in +x.
-    if ((double) this.attackRange != 0.0)
+    if (this.attackRange != 0.0f)
       this.attackPoint.localPosition = this.attackPoint.localPosition - new Vector3(Mathf.Abs(this.game.ScreenPositions[3].x - this.game.basePosition) - this.attackRange, 0.0f, 0.0f);
-    this.position = ((Component) this).transform.position;
+    this.position = this.transform.position;
     // The target is chosen so the attack point lands on basePosition. For example, base 2, enemy x
     // 12, attack point x 11 give target x 3.
-    this.Walk(new Vector3(this.game.basePosition + (((Component) this).transform.position.x - this.attackPoint.position.x), ((Component) this).transform.position.y, ((Component) this).transform.position.z));
+    this.Walk(new Vector3(this.game.basePosition + (this.transform.position.x - this.attackPoint.position.x), this.transform.position.y, this.transform.position.z));
     // A random start phase keeps spawned enemies from walking in step.
     this.animator.Play("Walk", 0, UnityEngine.Random.Range(0.0f, 1f));
   }
@@ -87,16 +84,15 @@ public class Enemy : MonoBehaviour
   protected virtual void OnEnable()
   {
     this.spriteColor = Color.black;
-    Collider[] colliders = this.Colliders;
-    for (int index = 0; index < colliders.Length; ++index)
-      colliders[index].enabled = true;
+    foreach (Collider collider in this.Colliders)
+      collider.enabled = true;
     this.curMoveSpeed = this.moveSpeed;
     this.curLife = this.life;
     this.curAttackPower = this.attackPower;
     this.curAttackSpeed = this.attackRate;
     this.freezeDamageMult = 1f;
-    this.position = ((Component) this).transform.position;
-    this.Walk(new Vector3(this.game.basePosition + (((Component) this).transform.position.x - this.attackPoint.position.x), ((Component) this).transform.position.y, ((Component) this).transform.position.z));
+    this.position = this.transform.position;
+    this.Walk(new Vector3(this.game.basePosition + (this.transform.position.x - this.attackPoint.position.x), this.transform.position.y, this.transform.position.z));
     this.animator.speed = 1f;
     foreach (AudioSource audioSource in this.AudioSources)
       audioSource.UnPause();
@@ -148,32 +144,32 @@ public class Enemy : MonoBehaviour
   protected bool checkDistance()
   {
     // The 0.3 tolerance means a push smaller than that does not send the enemy walking back.
-    return (double) ((Component) this).transform.position.x <= (double) this.moveTarget.x + 0.300000011920929;
+    return this.transform.position.x <= this.moveTarget.x + 0.3f;
   }
   protected virtual void StateWalking()
   {
-    this.position = ((Component) this).transform.position;
+    this.position = this.transform.position;
     this.position = Vector3.MoveTowards(this.position, this.moveTarget, this.curMoveSpeed * Time.deltaTime);
     // Snaps to the target within 0.01, then switches to attacking.
-    if ((double) (this.moveTarget - this.position).magnitude < 0.00999999977648258)
+    if ((this.moveTarget - this.position).magnitude < 0.01f)
     {
       this.position = this.moveTarget;
       this.Attack();
     }
-    ((Component) this).transform.position = this.position;
+    this.transform.position = this.position;
   }
   private void UpdateBulletPushing()
   {
     // Only walking or attacking enemies are pushed; frozen and dying ones are not. pushValue2 is
     // the distance still to travel.
-    if ((double) this.pushValue2 <= 0.0 || this.eState != Enemy.EnemyState.walking && this.eState != Enemy.EnemyState.attacking)
+    if (this.pushValue2 <= 0.0f || this.eState != Enemy.EnemyState.walking && this.eState != Enemy.EnemyState.attacking)
       return;
-    this.position = ((Component) this).transform.position;
+    this.position = this.transform.position;
     // The total push is about pushValue over about pushSpeed seconds. At 60 fps with pushValue
     // 0.5, each step is 0.0167/0.05*0.5 ≈ 0.17, so three frames cover 0.5.
     this.position.x += Time.deltaTime / this.pushSpeed * this.pushValue;
     this.pushValue2 -= Time.deltaTime / this.pushSpeed * this.pushValue;
-    ((Component) this).transform.position = this.position;
+    this.transform.position = this.position;
   }
   public void Hit(float damage, float push = 0)
   {
@@ -187,7 +183,7 @@ public class Enemy : MonoBehaviour
   {
     // While frozen, damage is multiplied by freezeDamageMult; thawing or reuse resets it to 1.
     this.curLife -= damage * this.freezeDamageMult;
-    if ((double) this.curLife <= 0.0)
+    if (this.curLife <= 0.0f)
       this.Die();
     this.ShowHealthBar();
   }
@@ -207,10 +203,10 @@ public class Enemy : MonoBehaviour
     {
       // The interval is 1/curAttackSpeed: attackRate 1 gives one attack per second, 2 gives one
       // every 0.5 s.
-      if ((double) Time.time - (double) this.lastTimeAttack > 1.0 / (double) this.curAttackSpeed)
+      if (Time.time - this.lastTimeAttack > 1f / this.curAttackSpeed)
       {
         this.animator.SetTrigger("Attack");
-        AudioTools.PlayRandomSound(((Component) this).GetComponent<AudioSource>(), this.AttackSounds, false);
+        AudioTools.PlayRandomSound(this.GetComponent<AudioSource>(), this.AttackSounds, false);
         this.lastTimeAttack = Time.time;
       }
       // If pushed back beyond the tolerance, the enemy walks back to the base.
@@ -222,9 +218,9 @@ public class Enemy : MonoBehaviour
   protected virtual void HitBase()
   {
     this.game.HitBase(this.curAttackPower);
-    if (!((UnityEngine.Object) this.attackHitEffect != (UnityEngine.Object) null))
+    if (this.attackHitEffect == null)
       return;
-    ObjectPool.InstantiateObjectInPool(((Component) this.attackHitEffect).gameObject, this.attackPoint.position, Quaternion.identity);
+    ObjectPool.InstantiateObjectInPool(this.attackHitEffect.gameObject, this.attackPoint.position, Quaternion.identity);
   }
   protected virtual void Die()
   {
@@ -235,14 +231,14 @@ public class Enemy : MonoBehaviour
     // animation speed and colour are restored so the death animation can play.
     if (this.eState == Enemy.EnemyState.freeze)
     {
-      if ((UnityEngine.Object) this.freezeExplPrefab != (UnityEngine.Object) null)
+      if (this.freezeExplPrefab != null)
       {
-        if ((UnityEngine.Object) this.explosionPositionT != (UnityEngine.Object) null)
-          this.explosionPosition = ((Component) this.explosionPositionT).transform.position;
+        if (this.explosionPositionT != null)
+          this.explosionPosition = this.explosionPositionT.transform.position;
         else
-          this.explosionPosition = ((Component) this).transform.position + new Vector3(0.0f, 1.5f, 0.0f);
-        ObjectPool.InstantiateObjectInPool(((Component) this.freezeExplPrefab).gameObject, this.explosionPosition, Quaternion.identity);
-        ObjectPool.DestroyObjectInPool(((Component) this).gameObject);
+          this.explosionPosition = this.transform.position + new Vector3(0.0f, 1.5f, 0.0f);
+        ObjectPool.InstantiateObjectInPool(this.freezeExplPrefab.gameObject, this.explosionPosition, Quaternion.identity);
+        ObjectPool.DestroyObjectInPool(this.gameObject);
         return;
       }
       this.animator.speed = this.animSpeedBeforFreeze;
@@ -251,13 +247,13 @@ public class Enemy : MonoBehaviour
     foreach (Collider collider in this.Colliders)
       collider.enabled = false;
     // Range(0, 2) returns 0 or 1, so with explosionPrefab set, half of the deaths explode.
-    if (UnityEngine.Random.Range(0, 2) == 1 && (UnityEngine.Object) this.explosionPrefab != (UnityEngine.Object) null)
+    if (UnityEngine.Random.Range(0, 2) == 1 && this.explosionPrefab != null)
     {
-      if ((UnityEngine.Object) this.explosionPositionT != (UnityEngine.Object) null)
-        this.explosionPosition = ((Component) this.explosionPositionT).transform.position;
+      if (this.explosionPositionT != null)
+        this.explosionPosition = this.explosionPositionT.transform.position;
       else
-        this.explosionPosition = ((Component) this).transform.position + new Vector3(0.0f, 0.8f, 0.0f);
-      ObjectPool.InstantiateObjectInPool(((Component) this.explosionPrefab).gameObject, this.explosionPosition, Quaternion.identity);
+        this.explosionPosition = this.transform.position + new Vector3(0.0f, 0.8f, 0.0f);
+      ObjectPool.InstantiateObjectInPool(this.explosionPrefab.gameObject, this.explosionPosition, Quaternion.identity);
       this.Invoke("DestroyThisEnemy", 0.1f);
       // The state becomes nothing so Update does no state logic during the 0.1 s delay.
       this.eState = Enemy.EnemyState.nothing;
@@ -266,12 +262,12 @@ public class Enemy : MonoBehaviour
     {
       this.animator.SetTrigger("Die");
       this.eState = Enemy.EnemyState.dying;
-      AudioTools.PlayRandomSound(((Component) this).GetComponent<AudioSource>(), this.DieSounds, true);
+      AudioTools.PlayRandomSound(this.GetComponent<AudioSource>(), this.DieSounds, true);
     }
   }
   protected void DestroyThisEnemy()
   {
-    ObjectPool.DestroyObjectInPool(((Component) this).gameObject);
+    ObjectPool.DestroyObjectInPool(this.gameObject);
   }
   private void StateDying()
   {
@@ -280,7 +276,7 @@ public class Enemy : MonoBehaviour
     // The sprite fades at 1 alpha per second once Dead plays, so it is gone after about 1 s.
     this.spriteColor.a -= 1f * Time.deltaTime;
     this.spriteRenderer.color = this.spriteColor;
-    if ((double) this.spriteColor.a > 0.0)
+    if (this.spriteColor.a > 0.0f)
       return;
     this.DestroyThisEnemy();
   }
@@ -303,16 +299,15 @@ public class Enemy : MonoBehaviour
     this.freezeDamageMult = freezeDamgeMult;
     this.spriteRenderer.color = Color.blue;
     this.animator.speed = 0.0f;
-    AudioSource[] audioSources = this.AudioSources;
-    for (int index = 0; index < audioSources.Length; ++index)
-      audioSources[index].Pause();
+    foreach (AudioSource audioSource in this.AudioSources)
+      audioSource.Pause();
   }
   private void StateFreeze()
   {
-    if ((double) Time.time - (double) this.freezedAtTime < (double) this.freezeTime)
+    if (Time.time - this.freezedAtTime < this.freezeTime)
       return;
     // An enemy that is still alive resumes its earlier state; one with no life left dies now.
-    if ((double) this.curLife > 0.0)
+    if (this.curLife > 0.0f)
     {
       this.freezeDamageMult = 1f;
       this.eState = this.stateBeforeFreeze;
@@ -326,14 +321,14 @@ public class Enemy : MonoBehaviour
   }
   private void ShowHealthBar()
   {
-    ((Component) this.lifeBarFrontPlane).transform.localScale = new Vector3(Mathf.Max(0.0f, this.curLife / this.life), ((Component) this.lifeBarFrontPlane).transform.localScale.y, ((Component) this.lifeBarFrontPlane).transform.localScale.z);
+    this.lifeBarFrontPlane.transform.localScale = new Vector3(Mathf.Max(0.0f, this.curLife / this.life), this.lifeBarFrontPlane.transform.localScale.y, this.lifeBarFrontPlane.transform.localScale.z);
     // At alpha 0.7 fading by 1 per second, the bar stays visible about 0.7 s after each hit.
     this.lifeBarColor.a = 0.7f;
     this.lifeBarFrontPlane.color = this.lifeBar.color = this.lifeBarColor;
   }
   private void UpdateHealthBar()
   {
-    if ((double) this.lifeBarColor.a <= 0.0)
+    if (this.lifeBarColor.a <= 0.0f)
       return;
     this.lifeBarColor.a -= Time.deltaTime;
     this.lifeBarFrontPlane.color = this.lifeBar.color = this.lifeBarColor;

@@ -22,9 +22,6 @@ public class AdsManager : MonoBehaviour
   private GameObject chartboostObject;
   private InterstitialAd interstitial;
   private string adUnitId = "ca-app-pub-XXXXXXXXXXXXXXXX/XXXXXXXXXX";
-  public AdsManager()
-  {
-  }
   /// <summary>
   /// Call once at startup. A second call creates another manager and subscribes a second set of
   /// handlers to the static Chartboost events.
@@ -33,7 +30,7 @@ public class AdsManager : MonoBehaviour
   {
     GameObject managerObject = new GameObject("AdsManager");
     AdsManager._instance = managerObject.AddComponent<AdsManager>();
-    UnityEngine.Object.DontDestroyOnLoad((UnityEngine.Object) AdsManager._instance);
+    UnityEngine.Object.DontDestroyOnLoad(AdsManager._instance);
     AdsManager._instance.chartboostObject = new GameObject("Chartboost");
     AdsManager._instance.chartboostObject.AddComponent<Chartboost>();
     AdsManager._instance.chartboostObject.transform.parent = managerObject.transform;
@@ -57,11 +54,11 @@ public class AdsManager : MonoBehaviour
   }
   private void Chartboost_didCacheInterstitial(CBLocation location)
   {
-    Debug.Log((object) "Chartboost Cashed Interstitial");
+    Debug.Log("Chartboost Cashed Interstitial");
   }
   private void Chartboost_didFailToLoadInterstitial(CBLocation location, CBImpressionError error)
   {
-    Debug.Log((object) ("Chartboost failed to load interstitial." + error.ToString()));
+    Debug.Log("Chartboost failed to load interstitial." + error.ToString());
   }
   /// <summary>
   /// Requires Initialize to have run and created the Google interstitial.
@@ -77,7 +74,7 @@ public class AdsManager : MonoBehaviour
   /// </summary>
   private bool TryToShowInterrestial()
   {
-    Debug.Log((object) ("Try to show ad network " + (object) this.currentAdNetworkIndex));
+    Debug.Log("Try to show ad network " + this.currentAdNetworkIndex);
     if (this.currentAdNetworkIndex == 0)
     {
       ++this.currentAdNetworkIndex;
@@ -106,7 +103,7 @@ public class AdsManager : MonoBehaviour
   }
   public static void ShowInterstitial()
   {
-    if (!((UnityEngine.Object) AdsManager._instance != (UnityEngine.Object) null))
+    if (AdsManager._instance == null)
       return;
     // Each network gets at most one attempt per call. For example, if Chartboost has nothing
     // cached, Google is tried in the same call.
@@ -118,8 +115,8 @@ public class AdsManager : MonoBehaviour
   }
   public static void ShowReardedVideo()
   {
-    Debug.Log((object) "Try to show rewarded video");
-    if (!((UnityEngine.Object) AdsManager._instance != (UnityEngine.Object) null))
+    Debug.Log("Try to show rewarded video");
+    if (AdsManager._instance == null)
       return;
     // Runs once: only Chartboost serves rewarded videos.
     for (int index = 0; index < 1; ++index)
@@ -143,7 +140,7 @@ public class AdsManager : MonoBehaviour
   }
   private bool Chartboost_shouldDisplayInterstitial(CBLocation location)
   {
-    Debug.Log((object) "Chartboost_shouldDisplayInterstitial");
+    Debug.Log("Chartboost_shouldDisplayInterstitial");
     // Needs a GameObject named "Canvas" with an AudioSource. Music is muted while the ad plays,
     // and returning true lets it display.
     GameObject.Find("Canvas").GetComponent<AudioSource>().mute = true;
@@ -151,18 +148,18 @@ public class AdsManager : MonoBehaviour
   }
   private void Chartboost_didCloseInterstitial(CBLocation location)
   {
-    Debug.Log((object) "Chartboost_didCloseInterstitial");
+    Debug.Log("Chartboost_didCloseInterstitial");
     // Restores the player's music preference instead of simply unmuting.
     GameObject.Find("Canvas").GetComponent<AudioSource>().mute = Player.curPlayerInstance.muteMusic;
   }
   private void Chartboost_willDisplayVideo(CBLocation location)
   {
-    Debug.Log((object) "Chartboost_willDisplayVideo");
+    Debug.Log("Chartboost_willDisplayVideo");
     GameObject.Find("Canvas").GetComponent<AudioSource>().mute = true;
   }
   private void Chartboost_didCloseRewardedVideo(CBLocation location)
   {
-    Debug.Log((object) "Chartboost_didCloseRewardedVideo");
+    Debug.Log("Chartboost_didCloseRewardedVideo");
     GameObject.Find("Canvas").GetComponent<AudioSource>().mute = Player.curPlayerInstance.muteMusic;
   }
   private void Chartboost_didCompleteRewardedVideo(CBLocation location, int reward)

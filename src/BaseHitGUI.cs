@@ -7,12 +7,9 @@ public class BaseHitGUI : MonoBehaviour
   private float initAlfa = 1f;
   private float alfa;
   private CanvasGroup canvasGroup;
-  public BaseHitGUI()
-  {
-  }
   private void Start()
   {
-    this.canvasGroup = ((Component) this).GetComponent<CanvasGroup>();
+    this.canvasGroup = this.GetComponent<CanvasGroup>();
     // The designer-set alpha becomes the flash strength. The overlay then starts hidden because
     // alfa is 0.
     this.initAlfa = this.canvasGroup.alpha;
@@ -20,7 +17,7 @@ public class BaseHitGUI : MonoBehaviour
   }
   private void Update()
   {
-    if ((double) this.alfa <= 0.0)
+    if (this.alfa <= 0.0f)
       return;
     // With fadeSpeed 5, a flash at alpha 1 fades out in 0.2 s.
     this.alfa = Mathf.Max(0.0f, this.alfa - this.fadeSpeed * Time.deltaTime);

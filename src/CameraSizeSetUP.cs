@@ -6,9 +6,6 @@ using UnityEngine;
 [ExecuteInEditMode]
 public class CameraSizeSetUP : MonoBehaviour
 {
-  public CameraSizeSetUP()
-  {
-  }
   private void Awake()
   {
     this.SetUpCamSizePos();
@@ -22,10 +19,10 @@ public class CameraSizeSetUP : MonoBehaviour
     float num1 = 18.5f;
     // The aspect ratio is clamped to 1.4–1.65. Within that range the visible width is exactly 18.5
     // units (2 × size × aspect).
-    float num2 = Mathf.Clamp((float) Screen.width * 1f / ((float) Screen.height * 1f), 1.4f, 1.65f);
+    float num2 = Mathf.Clamp(Screen.width * 1f / (Screen.height * 1f), 1.4f, 1.65f);
     this.GetComponent<Camera>().orthographicSize = num1 / (2f * num2);
     // Keeps the left edge at x = -9.25. For example, at aspect 1.5 the size is 6.17 and x = 0; at
     // 16:9 the clamp gives size 5.61 and extra width appears on the right.
-    this.transform.position = new Vector3(-num1 / 2f + this.GetComponent<Camera>().orthographicSize * ((float) Screen.width * 1f) / ((float) Screen.height * 1f), this.transform.position.y, this.transform.position.z);
+    this.transform.position = new Vector3(-num1 / 2f + this.GetComponent<Camera>().orthographicSize * (Screen.width * 1f) / (Screen.height * 1f), this.transform.position.y, this.transform.position.z);
   }
 }

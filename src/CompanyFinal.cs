@@ -7,33 +7,30 @@ public class CompanyFinal : MonoBehaviour
   public GameObject gui_LoadingScreen;
   public GUI_Animator gui_FinWindow;
   private int numOfClicks;
-  public CompanyFinal()
-  {
-  }
   private void Start()
   {
     // Sound is all or nothing, following the player's muteSound setting.
     AudioListener.volume = !Player.curPlayerInstance.muteSound ? 1f : 0.0f;
-    ((Component) this.gui_FinWindow).gameObject.SetActive(false);
+    this.gui_FinWindow.gameObject.SetActive(false);
     LanguageSet languageSet = LanguageSet.instance;
   }
   private void Update()
   {
     // && binds tighter than ||, so Escape works at once, while clicks count only after 4 s.
-    if ((double) Time.timeSinceLevelLoad > 4.0 && Input.GetMouseButtonDown(0) || Input.GetKeyDown(KeyCode.Escape))
+    if (Time.timeSinceLevelLoad > 4f && Input.GetMouseButtonDown(0) || Input.GetKeyDown(KeyCode.Escape))
     {
       // The first input skips the text animation to 47%, and the next jumps to the end and opens
       // the window. If the animation is already past 47%, the first input goes straight to the
       // end.
-      if (this.numOfClicks == 0 && (double) ((Component) this).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 0.470000010728836)
+      if (this.numOfClicks == 0 && this.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 0.47f)
       {
-        ((Component) this).GetComponent<Animator>().Play("FinalTextAnimation", 0, 0.47f);
+        this.GetComponent<Animator>().Play("FinalTextAnimation", 0, 0.47f);
         ++this.numOfClicks;
       }
       else
       {
-        ((Component) this).GetComponent<Animator>().Play("FinalTextAnimation", 0, 1f);
-        ((Component) this).GetComponent<AudioSource>().Play();
+        this.GetComponent<Animator>().Play("FinalTextAnimation", 0, 1f);
+        this.GetComponent<AudioSource>().Play();
         this.gui_FinWindow.Show();
       }
     }
@@ -46,9 +43,9 @@ public class CompanyFinal : MonoBehaviour
   {
     // Silences everything before the loading screen and scene change.
     AudioListener.volume = 0.0f;
-    ((Component) this).GetComponent<AudioSource>().mute = true;
-    GameObject gameObject = (GameObject) UnityEngine.Object.Instantiate((UnityEngine.Object) this.gui_LoadingScreen);
-    gameObject.transform.SetParent((Transform) ((Component) this).transform.parent, false);
+    this.GetComponent<AudioSource>().mute = true;
+    GameObject gameObject = (GameObject) UnityEngine.Object.Instantiate(this.gui_LoadingScreen);
+    gameObject.transform.SetParent(this.transform.parent, false);
     // Finishing the campaign restarts endless mode at stage 1.
     Player.curPlayerInstance.SetEndlessStage(1);
     SceneManager.LoadScene("MapUpgradeTree");

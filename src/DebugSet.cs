@@ -7,9 +7,6 @@ public class DebugSet : MonoBehaviour
   public InputField compLevel;
   public InputField endlessLevel;
   public InputField playerMoney;
-  public DebugSet()
-  {
-  }
   /// <summary>
   /// A field that is empty or not an integer leaves its value unchanged. The other fields still
   /// apply, then the map scene reloads.
@@ -19,7 +16,7 @@ public class DebugSet : MonoBehaviour
     int newValue1;
     if (int.TryParse(this.compLevel.text, out newValue1))
     {
-      Debug.Log((object) ("setting company stage to " + (object) newValue1));
+      Debug.Log("setting company stage to " + newValue1);
       Player.curPlayerInstance.SetCompanyStage(newValue1);
     }
     int newValue2;
@@ -39,8 +36,8 @@ public class DebugSet : MonoBehaviour
   {
     // Fields are refilled from current values each time the panel opens, so untouched fields are
     // applied again unchanged.
-    this.compLevel.text = ((object) Player.curPlayerInstance.companyStage).ToString();
-    this.endlessLevel.text = ((object) Player.curPlayerInstance.endlessStage).ToString();
-    this.playerMoney.text = ((object) Player.curPlayerInstance.money).ToString();
+    this.compLevel.text = Player.curPlayerInstance.companyStage.ToString();
+    this.endlessLevel.text = Player.curPlayerInstance.endlessStage.ToString();
+    this.playerMoney.text = Player.curPlayerInstance.money.ToString();
   }
 }

@@ -5,9 +5,6 @@ public class DestroyObjectCommand : MonoBehaviour
 {
   public bool notUseObjectPool = false;
   public bool destroyParent = true;
-  public DestroyObjectCommand()
-  {
-  }
   /// <summary>
   /// When there is no parent, destroyParent falls back to this object. Unless notUseObjectPool is
   /// set, the object goes back to ObjectPool instead of being destroyed.
@@ -16,14 +13,14 @@ public class DestroyObjectCommand : MonoBehaviour
   {
     if (this.notUseObjectPool)
     {
-      if (this.destroyParent && (UnityEngine.Object) ((Component) this).transform.parent != (UnityEngine.Object) null)
-        UnityEngine.Object.Destroy((UnityEngine.Object) ((Component) ((Component) this).transform.parent).gameObject);
+      if (this.destroyParent && this.transform.parent != null)
+        UnityEngine.Object.Destroy(this.transform.parent.gameObject);
       else
-        UnityEngine.Object.Destroy((UnityEngine.Object) ((Component) this).gameObject);
+        UnityEngine.Object.Destroy(this.gameObject);
     }
-    else if (this.destroyParent && (UnityEngine.Object) ((Component) this).transform.parent != (UnityEngine.Object) null)
-      ObjectPool.DestroyObjectInPool(((Component) ((Component) this).transform.parent).gameObject);
+    else if (this.destroyParent && this.transform.parent != null)
+      ObjectPool.DestroyObjectInPool(this.transform.parent.gameObject);
     else
-      ObjectPool.DestroyObjectInPool(((Component) this).gameObject);
+      ObjectPool.DestroyObjectInPool(this.gameObject);
   }
 }

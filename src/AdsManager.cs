@@ -18,7 +18,7 @@ public class AdsManager : MonoBehaviour
   private const int adNetworksCount = 2;
   private static AdsManager _instance;
   private int currentAdNetworkIndex;
-  private int currencurrentAdNetworkIndexRVideo;
+  private int currentAdNetworkIndexRVideo;
   private GameObject chartboostObject;
   private InterstitialAd interstitial;
   private string adUnitId = "ca-app-pub-XXXXXXXXXXXXXXXX/XXXXXXXXXX";
@@ -128,7 +128,7 @@ public class AdsManager : MonoBehaviour
   private bool TryToShowVideo()
   {
     // Only index 0 (Chartboost) is handled; any other value shows nothing.
-    if (this.currencurrentAdNetworkIndexRVideo != 0)
+    if (this.currentAdNetworkIndexRVideo != 0)
       return false;
     if (Chartboost.hasRewardedVideo(CBLocation.Default))
     {

@@ -44,8 +44,8 @@ public class CompanyFinal : MonoBehaviour
     // Silences everything before the loading screen and scene change.
     AudioListener.volume = 0.0f;
     this.GetComponent<AudioSource>().mute = true;
-    GameObject gameObject = (GameObject) UnityEngine.Object.Instantiate(this.gui_LoadingScreen);
-    gameObject.transform.SetParent(this.transform.parent, false);
+    GameObject loadingScreen = (GameObject) UnityEngine.Object.Instantiate(this.gui_LoadingScreen);
+    loadingScreen.transform.SetParent(this.transform.parent, false);
     // Finishing the campaign restarts endless mode at stage 1.
     Player.curPlayerInstance.SetEndlessStage(1);
     SceneManager.LoadScene("MapUpgradeTree");

@@ -13,18 +13,18 @@ public class DebugSet : MonoBehaviour
   /// </summary>
   public void SetDebugData()
   {
-    int newValue1;
-    if (int.TryParse(this.compLevel.text, out newValue1))
+    int companyStage;
+    if (int.TryParse(this.compLevel.text, out companyStage))
     {
-      Debug.Log("setting company stage to " + newValue1);
-      Player.curPlayerInstance.SetCompanyStage(newValue1);
+      Debug.Log("setting company stage to " + companyStage);
+      Player.curPlayerInstance.SetCompanyStage(companyStage);
     }
-    int newValue2;
-    if (int.TryParse(this.endlessLevel.text, out newValue2))
-      Player.curPlayerInstance.SetEndlessStage(newValue2);
-    int newValue3;
-    if (int.TryParse(this.playerMoney.text, out newValue3))
-      Player.curPlayerInstance.SetMoney(newValue3);
+    int endlessStage;
+    if (int.TryParse(this.endlessLevel.text, out endlessStage))
+      Player.curPlayerInstance.SetEndlessStage(endlessStage);
+    int money;
+    if (int.TryParse(this.playerMoney.text, out money))
+      Player.curPlayerInstance.SetMoney(money);
     SceneManager.LoadScene("MapUpgradeTree");
   }
   public void ResetUpgrades()

@@ -568,38 +568,38 @@ public class MainMenu : MonoBehaviour
 	private void UpdateTreeNodes()
 	{
 	    PlayerProperty curProp;
-	    foreach (PlayerPropertyUI spawnRateNode in GetComponentsInChildren<PlayerPropertyUI>())
+	    foreach (PlayerPropertyUI treeNode in GetComponentsInChildren<PlayerPropertyUI>())
 	    {
-	        curProp = player.GetPropByName(spawnRateNode.propertyID);
-	        spawnRateNode.property = curProp;
+	        curProp = player.GetPropByName(treeNode.propertyID);
+	        treeNode.property = curProp;
 	        if (curProp != null)
 	        {
-	            curProp.uiElement = spawnRateNode;
+	            curProp.uiElement = treeNode;
 	            if (player.isPropLocked(curProp))
 	            {
-	                spawnRateNode.GetComponent<CanvasGroup>().alpha = 0.65f;
-	                spawnRateNode.levelTextBox.gameObject.SetActive(false);
-	                spawnRateNode.lockerImage.gameObject.SetActive(true);
+	                treeNode.GetComponent<CanvasGroup>().alpha = 0.65f;
+	                treeNode.levelTextBox.gameObject.SetActive(false);
+	                treeNode.lockerImage.gameObject.SetActive(true);
 	            }
 	            else
 	            {
-	                spawnRateNode.GetComponent<CanvasGroup>().alpha = 1f;
-	                spawnRateNode.levelTextBox.gameObject.SetActive(true);
-	                spawnRateNode.lockerImage.gameObject.SetActive(false);
+	                treeNode.GetComponent<CanvasGroup>().alpha = 1f;
+	                treeNode.levelTextBox.gameObject.SetActive(true);
+	                treeNode.lockerImage.gameObject.SetActive(false);
 	                if ((curProp.level != curProp.maxLevel) || (curProp.maxLevel == 0))
 	                {
 	                    // Green marks a bought level, yellow marks level 0.
 	                    if (curProp.level != 0)
-	                        spawnRateNode.levelTextBox.color = Color.green;
+	                        treeNode.levelTextBox.color = Color.green;
 	                    else
-	                        spawnRateNode.levelTextBox.color = Color.yellow;
+	                        treeNode.levelTextBox.color = Color.yellow;
 
-	                    spawnRateNode.levelTextBox.text = curProp.level.ToString();
+	                    treeNode.levelTextBox.text = curProp.level.ToString();
 	                }
 	                else
 	                {
-	                    spawnRateNode.levelTextBox.gameObject.SetActive(false);
-	                    spawnRateNode.levelMaxTextBox.gameObject.SetActive(true);
+	                    treeNode.levelTextBox.gameObject.SetActive(false);
+	                    treeNode.levelMaxTextBox.gameObject.SetActive(true);
 	                }
 	            }
 	        }

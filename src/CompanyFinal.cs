@@ -12,7 +12,6 @@ public class CompanyFinal : MonoBehaviour
     // Sound is all or nothing, following the player's muteSound setting.
     AudioListener.volume = !Player.curPlayerInstance.muteSound ? 1f : 0.0f;
     this.gui_FinWindow.gameObject.SetActive(false);
-    LanguageSet languageSet = LanguageSet.instance;
   }
   private void Update()
   {

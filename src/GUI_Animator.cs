@@ -37,15 +37,15 @@ public class GUI_Animator : MonoBehaviour
 
   private void Update()
   {
-    if ((double) this.direction == 0.0)
+    if (this.direction == 0f)
       return;
     this.openness = Mathf.Clamp(this.openness + this.direction * Time.deltaTime / this.duration, 0.0f, 1f);
     this.transform.localScale = new Vector3(this.openness, this.openness, 1f);
     Vector3 start = this.hasFromPoint ? this.fromPoint : this.homePosition;
     this.transform.position = start + (this.homePosition - start) * this.openness;
-    if ((double) this.openness == 1.0)
+    if (this.openness == 1f)
       this.direction = 0.0f;
-    if ((double) this.openness != 0.0)
+    if (this.openness != 0f)
       return;
     this.direction = 0.0f;
     this.hasFromPoint = false;

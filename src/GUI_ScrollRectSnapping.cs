@@ -12,7 +12,7 @@ public class GUI_ScrollRectSnapping : MonoBehaviour
 
   public void MoveToItem(int item)
   {
-    this.target = this.itemsCount > 1 ? (float) item / (float) (this.itemsCount - 1) : 0.0f;
+    this.target = this.itemsCount > 1 ? (float) item / (this.itemsCount - 1) : 0.0f;
   }
 
   public void MoveToItemInstantly(int item)

@@ -25,7 +25,7 @@ public class GameOnLevel : MonoBehaviour
     AudioListener.volume = !Player.curPlayerInstance.muteSound ? 1f : 0.0f;
     Camera camera = Camera.main;
     float halfHeight = camera.orthographicSize;
-    float halfWidth = halfHeight * (float) Screen.width / (float) Screen.height;
+    float halfWidth = halfHeight * Screen.width / Screen.height;
     Vector3 center = camera.transform.position;
     this.ScreenPositions = new Vector3[4]
     {
@@ -42,7 +42,7 @@ public class GameOnLevel : MonoBehaviour
       return;
     this.baseLife -= damage;
     this.baseHitGUI.ShowHitGUI(damage);
-    if ((double) this.baseLife > 0.0)
+    if (this.baseLife > 0f)
       return;
     // Lost: back to the map, the stage unchanged.
     this.gamePaused = true;

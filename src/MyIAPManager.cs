@@ -50,7 +50,7 @@ public class MyIAPManager : MonoBehaviour, IStoreListener
 
   public void OnInitializeFailed(InitializationFailureReason error)
   {
-    Debug.Log((object) ("Store not initialized: " + error.ToString()));
+    Debug.Log("Store not initialized: " + error.ToString());
   }
 
   public void PurchaseProduct(string productId)

@@ -24,7 +24,7 @@ public static class ObjectPool
       reused.SetActive(true);
       return reused;
     }
-    GameObject created = (GameObject) Object.Instantiate((Object) prefab, position, rotation);
+    GameObject created = (GameObject) Object.Instantiate(prefab, position, rotation);
     ObjectPool.prefabOf[created] = prefab;
     return created;
   }

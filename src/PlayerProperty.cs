@@ -40,7 +40,7 @@ public class PlayerProperty
   {
     float[] values = new float[this.Math.Length];
     for (int i = 0; i < values.Length; i++)
-      values[i] = this.Math[i].value + this.Math[i].step * (float) (this.level + (next ? 1 : 0));
+      values[i] = this.Math[i].value + this.Math[i].step * (this.level + (next ? 1 : 0));
     return values;
   }
 
